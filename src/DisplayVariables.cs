@@ -633,7 +633,7 @@ namespace BelneLia.ATUDFEEquationEditor
 		{
 			foreach (UltraGridRow row in this.ultraGridVariable.Rows)
 			{
-				if(((int)row.Cells["varType"].Value).ToString() == System.Convert.ToInt32(VariableType.VAR_MODE).ToString())
+				if(row.Cells["varType"].Value.ToString() == System.Convert.ToInt32(VariableType.VAR_MODE).ToString())
 				{
 					ValueList valList = new ValueList();
 					foreach (DemandData.tblModeValuesRow varModeRow in 
@@ -677,7 +677,7 @@ namespace BelneLia.ATUDFEEquationEditor
 
 		private void ultraGridVariable_AfterCellUpdate(object sender, CellEventArgs e)
 		{
-			if(((int)e.Cell.Row.Cells["varType"].Value).ToString() == System.Convert.ToInt32(VariableType.VAR_PRODUCTIONRATE).ToString())
+			if(e.Cell.Row.Cells["varType"].Value.ToString() == System.Convert.ToInt32(VariableType.VAR_PRODUCTIONRATE).ToString())
 			{
 				string varID = e.Cell.Row.Cells["varID"].Value.ToString();
 				DemandData.DemandForecastingInputRow[] rRows 
@@ -699,7 +699,7 @@ namespace BelneLia.ATUDFEEquationEditor
 					}
 				}
 			}
-			if(((int)e.Cell.Row.Cells["varType"].Value).ToString() == System.Convert.ToInt32(VariableType.VAR_USER).ToString())
+			if(e.Cell.Row.Cells["varType"].Value.ToString() == System.Convert.ToInt32(VariableType.VAR_USER).ToString())
 			{
 				string varID = e.Cell.Row.Cells["varID"].Value.ToString();
 				DemandData.tblUserVariablesRow[] rUserVariableRows 

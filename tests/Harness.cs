@@ -125,6 +125,12 @@ INSERT INTO DemandCalcsEquations VALUES ('Steam', 'Steam');";
         protected readonly ATUDFEEquationEditor Editor;
         protected readonly List<string> Captions = new List<string>();
 
+        static EditorTest()
+        {
+            // An exception in a handler fails the test, where Mono would otherwise end the loop.
+            Application.ThreadException += (s, e) => System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(e.Exception).Throw();
+        }
+
         protected EditorTest()
         {
             Database.Fresh();

@@ -6,6 +6,7 @@
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
+using System.Data;
 using System.Drawing;
 using System.Globalization;
 using System.Linq;
@@ -95,6 +96,7 @@ namespace Infragistics.Win.UltraWinGrid
             get { return grid.Rows.Cast<DataGridViewRow>().Select(r => new UltraGridRow(r)).ToList(); }
         }
 
+        /// <summary>The table whose rows the grid shows, those that pass the column filters.</summary>
         public object DataSource
         {
             get
@@ -106,7 +108,7 @@ namespace Infragistics.Win.UltraWinGrid
                 dataSource = value;
                 binding = true;
                 grid.DataSource = null;
-                grid.DataSource = value;
+                grid.DataSource = value == null ? null : new DataView((DataTable)value);
                 UltraGridBand band = DisplayLayout.Bands[0];
                 band.Columns.Clear();
                 band.Columns.AddRange(grid.Columns.Cast<DataGridViewColumn>().Select(c => new UltraGridColumn(c)));
@@ -115,21 +117,6 @@ namespace Infragistics.Win.UltraWinGrid
                     InitializeLayout(this, new InitializeLayoutEventArgs());
                 }
                 band.Columns.ForEach(c => c.Apply());
-                foreach (UltraGridRow row in Rows)
-                {
-                    if (InitializeRow != null)
-                    {
-                        InitializeRow(this, new InitializeRowEventArgs(row));
-                    }
-                }
-                foreach (DataGridViewCell cell in grid.Rows.Cast<DataGridViewRow>().SelectMany(r => r.Cells.Cast<DataGridViewCell>()))
-                {
-                    UltraGridCell wrapper = cell.Tag as UltraGridCell;
-                    if (wrapper != null && wrapper.Appearance.TextHAlign != HAlign.Default)
-                    {
-                        cell.Style.Alignment = UltraGridColumn.Align(wrapper.Appearance.TextHAlign);
-                    }
-                }
                 binding = false;
                 ApplyFilters();
             }
@@ -143,14 +130,48 @@ namespace Infragistics.Win.UltraWinGrid
         {
         }
 
-        /// <summary>Hides each row that fails a column filter and shows the others.</summary>
+        /// <summary>
+        /// Shows the rows that pass the column filters; the grid makes them anew, so each is
+        /// initialized again.
+        /// </summary>
         private void ApplyFilters()
         {
-            grid.CurrentCell = null;
-            foreach (DataGridViewRow row in grid.Rows)
+            DataView view = grid.DataSource as DataView;
+            if (view == null)
             {
-                row.Visible = DisplayLayout.Bands[0].ColumnFilters.All(f => f.Value.Passes(row.Cells[f.Key].Value));
+                return;
             }
+            binding = true;
+            view.RowFilter = string.Join(" AND ", DisplayLayout.Bands[0].ColumnFilters
+                .Where(f => f.Value.FilterConditions.Count > 0).Select(f => f.Value.Expression(f.Key)));
+            foreach (DataGridViewRow shown in grid.Rows)
+            {
+                // The grid may show another row's data in a row it had: nothing set on it stays.
+                foreach (DataGridViewCell cell in shown.Cells.Cast<DataGridViewCell>().ToList())
+                {
+                    cell.Tag = null;
+                    if (cell is DataGridViewComboBoxCell)
+                    {
+                        UltraGridCell.Replace(shown, cell.ColumnIndex, new DataGridViewTextBoxCell());
+                    }
+                }
+            }
+            foreach (UltraGridRow row in Rows)
+            {
+                if (InitializeRow != null)
+                {
+                    InitializeRow(this, new InitializeRowEventArgs(row));
+                }
+            }
+            foreach (DataGridViewCell cell in grid.Rows.Cast<DataGridViewRow>().SelectMany(r => r.Cells.Cast<DataGridViewCell>()))
+            {
+                HAlign align = UltraGridCell.Of(cell).Appearance.TextHAlign;
+                if (align != HAlign.Default)
+                {
+                    cell.Style.Alignment = UltraGridColumn.Align(align);
+                }
+            }
+            binding = false;
         }
 
         private void grid_CurrentCellDirtyStateChanged(object sender, EventArgs e)
@@ -164,9 +185,8 @@ namespace Infragistics.Win.UltraWinGrid
 
         private void grid_CellValidating(object sender, DataGridViewCellValidatingEventArgs e)
         {
-            UltraGridCell cell = grid.Rows[e.RowIndex].Cells[e.ColumnIndex].Tag as UltraGridCell;
             double number;
-            if (cell != null && cell.EditorControl != null
+            if (UltraGridCell.Of(grid.Rows[e.RowIndex].Cells[e.ColumnIndex]).EditorControl != null
                 && !double.TryParse(Convert.ToString(e.FormattedValue), NumberStyles.Float, CultureInfo.CurrentCulture, out number))
             {
                 e.Cancel = true;
@@ -179,7 +199,7 @@ namespace Infragistics.Win.UltraWinGrid
             {
                 return;
             }
-            UltraGridCell cell = new UltraGridRow(grid.Rows[e.RowIndex]).Cells[grid.Columns[e.ColumnIndex].Name];
+            UltraGridCell cell = UltraGridCell.Of(grid.Rows[e.RowIndex].Cells[e.ColumnIndex]);
             if (cell.ValueList != null && CellListSelect != null)
             {
                 CellListSelect(this, new CellEventArgs(cell));
@@ -229,6 +249,7 @@ namespace Infragistics.Win.UltraWinGrid
         {
             get { return new CellsCollection(row); }
         }
+
     }
 
     public class CellsCollection
@@ -240,18 +261,9 @@ namespace Infragistics.Win.UltraWinGrid
             this.row = row;
         }
 
-        /// <summary>A cell keeps what is set on it in its DataGridViewCell's Tag.</summary>
         public UltraGridCell this[string column]
         {
-            get
-            {
-                DataGridViewCell cell = row.Cells[column];
-                if (cell.Tag == null)
-                {
-                    cell.Tag = new UltraGridCell(row, cell.ColumnIndex);
-                }
-                return (UltraGridCell)cell.Tag;
-            }
+            get { return UltraGridCell.Of(row.Cells[column]); }
         }
     }
 
@@ -261,16 +273,32 @@ namespace Infragistics.Win.UltraWinGrid
         private readonly int column;
         private ValueList valueList;
 
-        internal UltraGridCell(DataGridViewRow row, int column)
+        private UltraGridCell(DataGridViewRow row, int column)
         {
             this.row = row;
             this.column = column;
             Appearance = new Appearance();
         }
 
+        /// <summary>A cell keeps what is set on it in its DataGridViewCell's Tag.</summary>
+        internal static UltraGridCell Of(DataGridViewCell cell)
+        {
+            UltraGridCell kept = cell.Tag as UltraGridCell;
+            if (kept == null)
+            {
+                cell.Tag = kept = new UltraGridCell(cell.OwningRow, cell.ColumnIndex);
+            }
+            return kept;
+        }
+
+        /// <summary>The value in the bound row, as the data source holds it.</summary>
         public object Value
         {
-            get { return row.Cells[column].Value; }
+            get
+            {
+                DataRowView bound = row.DataBoundItem as DataRowView;
+                return bound == null ? row.Cells[column].Value : bound[row.DataGridView.Columns[column].DataPropertyName];
+            }
         }
 
         public string Text
@@ -300,7 +328,18 @@ namespace Infragistics.Win.UltraWinGrid
                 DataGridViewComboBoxCell dropDown = new DataGridViewComboBoxCell();
                 dropDown.Items.AddRange(value.ValueListItems.Select(i => (object)i.DisplayText).ToArray());
                 dropDown.Tag = this;
-                row.Cells[column] = dropDown;
+                Replace(row, column, dropDown);
+            }
+        }
+
+        /// <summary>Puts cell in the row's place for column; Mono's indexer inserts it instead.</summary>
+        internal static void Replace(DataGridViewRow row, int column, DataGridViewCell cell)
+        {
+            int count = row.Cells.Count;
+            row.Cells[column] = cell;
+            if (row.Cells.Count > count)
+            {
+                row.Cells.RemoveAt(column + 1);
             }
         }
     }
@@ -471,17 +510,13 @@ namespace Infragistics.Win.UltraWinGrid
         }
 
         /// <summary>
-        /// A value passes where it equals the conditions' values (all of them under And, one under
-        /// Or); an enum equals a number of its numeric value.
+        /// The row filter that keeps the rows whose value in the column equals the conditions'
+        /// values: all of them under And, one under Or. An enum column holds its enum's numbers.
         /// </summary>
-        internal bool Passes(object value)
+        internal string Expression(string column)
         {
-            Func<object, bool> equals = v => value is Enum
-                ? Convert.ToInt64(value) == Convert.ToInt64(v)
-                : Convert.ToString(value) == Convert.ToString(v);
-            return FilterConditions.Count == 0 || (logicalOperator == FilterLogicalOperator.Or
-                ? FilterConditions.Any(equals)
-                : FilterConditions.All(equals));
+            return "(" + string.Join(logicalOperator == FilterLogicalOperator.Or ? " OR " : " AND ", FilterConditions.Select(v => "[" + column + "] = "
+                + (v is string ? "'" + ((string)v).Replace("'", "''") + "'" : Convert.ToString(v, CultureInfo.InvariantCulture)))) + ")";
         }
     }
 
