@@ -76,13 +76,13 @@ INSERT INTO DemandCalcsEquations VALUES ('Steam', 'Steam');";
     {
         public static void Answer<T>(Action<T> answer) where T : Form
         {
-            Answer(f => f is T, f => answer((T)f));
+            Answer<T>(f => true, answer);
         }
 
         /// <summary>Answers the next message box and adds its caption to captions.</summary>
         public static void AnswerMessage(DialogResult result, List<string> captions = null)
         {
-            Answer(f => f.GetType().Name == "MessageBoxForm", f =>
+            Answer<Form>(f => f.GetType().Name == "MessageBoxForm", f =>
             {
                 if (captions != null)
                 {
@@ -92,12 +92,12 @@ INSERT INTO DemandCalcsEquations VALUES ('Steam', 'Steam');";
             });
         }
 
-        static void Answer(Func<Form, bool> which, Action<Form> answer)
+        public static void Answer<T>(Func<T, bool> which, Action<T> answer) where T : Form
         {
             Timer timer = new Timer { Interval = 20 };
             timer.Tick += delegate
             {
-                Form form = Application.OpenForms.Cast<Form>().LastOrDefault(f => f.Visible && which(f));
+                T form = Application.OpenForms.OfType<T>().LastOrDefault(f => f.Visible && which(f));
                 if (form != null)
                 {
                     timer.Dispose();

@@ -90,6 +90,55 @@ namespace Tests
         }
 
         [Fact]
+        public void AddCreatesUserAndProductionRateVariables()
+        {
+            InVariables((f, grid) =>
+            {
+                foreach (VariableType type in new[] { VariableType.VAR_USER, VariableType.VAR_PRODUCTIONRATE })
+                {
+                    Dialogs.Answer<AddUserVariable>(a =>
+                    {
+                        a.VariableID = type == VariableType.VAR_USER ? "Eff" : "CF2";
+                        a.VariableType = type;
+                        a.VariableValue = "4";
+                        a.DefaultValue = "1";
+                        Dialogs.Click(a, "btnOK");
+                    });
+                    Dialogs.Click(f, "btnAdd");
+                }
+            });
+            Assert.Equal("4", Data.tblUserVariables.Rows.Find("Eff")["VarValue"]);
+            Assert.Equal(new object[] { 4.0, 1.0 }, Data.XinVal.Select("DFID = 'CF2'", "ID").Select(r => r["X"]));
+            Assert.Equal(1.0, Data.DemandForecastingInput.Rows.Find("CF2")["DefaultXVal"]);
+        }
+
+        [Theory]
+        [InlineData("A[1]", "Invalid Character")]
+        [InlineData("Base", "Unable to create variable...")]
+        [InlineData("CF1", "Unable to create variable...")]
+        public void AddRefusesABracketOrATakenName(string id, string caption)
+        {
+            InVariables((f, grid) =>
+            {
+                Dialogs.Answer<AddUserVariable>(a =>
+                {
+                    a.VariableID = id;
+                    a.VariableValue = "1";
+                    Dialogs.Answer<Form>(m => m.GetType().Name == "MessageBoxForm", m =>
+                    {
+                        Captions.Add(m.Text);
+                        Dialogs.Answer<AddUserVariable>(again => Dialogs.Click(again, "btnCancel"));
+                        m.DialogResult = DialogResult.OK;
+                    });
+                    Dialogs.Click(a, "btnOK");
+                });
+                Dialogs.Click(f, "btnAdd");
+            });
+            Assert.Equal(new[] { caption }, Captions);
+            Assert.Single(Data.tblUserVariables.Rows);
+        }
+
+        [Fact]
         public void EditedValuesReachTheData()
         {
             InVariables((f, grid) =>
