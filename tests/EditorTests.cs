@@ -67,7 +67,7 @@ namespace Tests
             Click("btnDelete");
             Assert.Equal(new[] { "Confirm Delete" }, Captions);
             Assert.Empty(Data.tblEquationDefinition.Select("EqnID = 'Base'"));
-            Assert.Equal(1, ((DataView)Field<DataGrid>("calcVarGrid").DataSource).Count);
+            Assert.Single((DataView)Field<DataGrid>("calcVarGrid").DataSource);
         }
 
         [Fact]
