@@ -1514,14 +1514,15 @@ namespace BelneLia.ATUDFEEquationEditor
 				if (isDemandVariable)
 				{
 					// Outside ECM, a demand equation has to match an EquipmentPropID in
-					// tblDemandVarMap. The variable row was already added at this point and stays
-					// in the table if this check fails.
+					// tblDemandVarMap. The variable row was already added at this point and is
+					// taken out again if this check fails.
 					if (!ProductAttributes.bProductIsECM)
 					{
 						BelneLia.ATUDataManager.ProfileData.tblDemandVarMapRow[] demandMapRows = (BelneLia.ATUDataManager.ProfileData.tblDemandVarMapRow[])atudmDataManager.Profile_Data.tblDemandVarMap.Select("EquipmentPropID = '" + eqnID + "'");
 						if (demandMapRows.Length == 0)
 						{
 							MessageBox.Show(this, "No utility demand could be found with the id " + eqnID + ".", "Unable to add equation");
+							UpdateVariableDefTable('d', eqnID, "", "", VariableType.VAR_EQUATION, out varAdded);
 							return;
 						}
 					}
@@ -2336,6 +2337,8 @@ namespace BelneLia.ATUDFEEquationEditor
 					demandCalcEquation.VariableList = m_VariableDefTable;
 					demandCalcEquation.PopulateSortedListBox();
 					populateCalcVarGrid();
+					SetEquationGridRow(editForm.ID);
+					calcVarGrid_CurrentCellChanged(null, null);
 
 					// Refill the viewer list and select the first equation
 					bool firstSelected = false;

@@ -58,6 +58,8 @@ namespace Tests
             Assert.Equal("Power", row.EqnID);
             Assert.Equal("Power demand", row.EqnDescription);
             Assert.Equal("Power", ((DemandData.DemandCalcsEquationsRow)Data.DemandCalcsEquations.Rows[0]).DemandVarEquationID);
+            Assert.Equal(1, Field<DataGrid>("calcVarGrid").CurrentRowIndex);
+            Assert.StartsWith("Power = ?", Field<Label>("calcVarEqnID").Text);
         }
 
         [Fact]
@@ -173,12 +175,12 @@ namespace Tests
         }
 
         [Theory]
-        [InlineData("Base", "Duplicate Equation ID")]
-        [InlineData("CF1", "Unable to create variable")]
-        [InlineData("M1", "Unable to create variable")]
-        [InlineData("Loss", "Unable to create variable")]
-        [InlineData("Other", "Unable to add equation")]
-        public void AddEquationRefusesATakenIDAndADemandVariableWithNoUtilityDemand(string id, string caption)
+        [InlineData("Base", "Duplicate Equation ID", false)]
+        [InlineData("CF1", "Unable to create variable", false)]
+        [InlineData("M1", "Unable to create variable", false)]
+        [InlineData("Loss", "Unable to create variable", false)]
+        [InlineData("Other", "Unable to add equation", true)]
+        public void AddEquationRefusesATakenIDAndADemandVariableWithNoUtilityDemand(string id, string caption, bool freeAsPlainEquation)
         {
             Dialogs.Answer<AddEquationForm>(f =>
             {
@@ -191,6 +193,17 @@ namespace Tests
             Assert.Equal(new[] { caption }, Captions);
             Assert.Equal(2, Data.tblEquationDefinition.Rows.Count);
             Assert.Equal(1, Data.DemandCalcsEquations.Rows.Count);
+
+            Timer refusal = null;
+            Dialogs.Answer<AddEquationForm>(f =>
+            {
+                f.ID = id;
+                refusal = Dialogs.AnswerMessage(DialogResult.OK);
+                Dialogs.Click(f, "btnOK");
+            });
+            Click("btnAdd");
+            refusal.Dispose();
+            Assert.Equal(freeAsPlainEquation ? 3 : 2, Data.tblEquationDefinition.Rows.Count);
         }
 
         [Fact]

@@ -80,9 +80,9 @@ INSERT INTO DemandCalcsEquations VALUES ('Steam', 'Steam');";
         }
 
         /// <summary>Answers the next message box and adds its caption to captions.</summary>
-        public static void AnswerMessage(DialogResult result, List<string> captions = null)
+        public static Timer AnswerMessage(DialogResult result, List<string> captions = null)
         {
-            Answer<Form>(f => f.GetType().Name == "MessageBoxForm", f =>
+            return Answer<Form>(f => f.GetType().Name == "MessageBoxForm", f =>
             {
                 if (captions != null)
                 {
@@ -92,7 +92,7 @@ INSERT INTO DemandCalcsEquations VALUES ('Steam', 'Steam');";
             });
         }
 
-        public static void Answer<T>(Func<T, bool> which, Action<T> answer) where T : Form
+        public static Timer Answer<T>(Func<T, bool> which, Action<T> answer) where T : Form
         {
             Timer timer = new Timer { Interval = 20 };
             timer.Tick += delegate
@@ -105,6 +105,7 @@ INSERT INTO DemandCalcsEquations VALUES ('Steam', 'Steam');";
                 }
             };
             timer.Start();
+            return timer;
         }
 
         public static T Field<T>(object owner, string name)
