@@ -2274,6 +2274,8 @@ namespace BelneLia.ATUDFEEquationEditor
 						changed = true;
 					}
 				}
+				// The rest of the edit works on the ID that the equation has after the change step.
+				editForm.ID = eqnRow.EqnID;
 
 				// Change of description
 				if (editForm.Description != currentRow["EqnDescription"].ToString())
@@ -2313,8 +2315,7 @@ namespace BelneLia.ATUDFEEquationEditor
 					}
 					else
 					{
-						// The lookup uses the new ID, but an ID change that succeeded has already
-						// renamed the demand calc row to it.
+						// An ID change that succeeded has renamed the demand calc row with the equation.
 						BelneLia.ATUDataManager.DemandData.DemandCalcsEquationsRow[] oldDemandCalcRows = (BelneLia.ATUDataManager.DemandData.DemandCalcsEquationsRow[])atudmDataManager.Demand_Data.DemandCalcsEquations.Select("DemandVarID = '" + editForm.ID + "'");
 						BelneLia.ATUDataManager.DemandData.DemandCalcsEquationsRow oldDemandCalcRow = (BelneLia.ATUDataManager.DemandData.DemandCalcsEquationsRow)oldDemandCalcRows.GetValue(0);
 						oldDemandCalcRow.Delete();

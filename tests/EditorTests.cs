@@ -63,6 +63,27 @@ namespace Tests
         }
 
         [Fact]
+        public void EditEquationKeepsARefusedIDOutOfTheRestOfTheEdit()
+        {
+            Pick(1);
+            Dialogs.Answer<AddEquationForm>(f =>
+            {
+                f.ID = "Base";
+                f.Description = "Steam only";
+                f.DemandVariable = false;
+                Dialogs.AnswerMessage(DialogResult.OK, Captions);
+                Dialogs.Click(f, "btnOK");
+            });
+            Click("btnEditEquation");
+            Assert.Single(Captions);
+            Assert.Equal(new[] { "Base", "Steam" }, Data.tblEquationDefinition.Cast<DemandData.tblEquationDefinitionRow>().Select(r => r.EqnID));
+            Assert.Equal("Steam only", Data.tblEquationDefinition.Select("EqnID = 'Steam'").Cast<DemandData.tblEquationDefinitionRow>().Single().EqnDescription);
+            Assert.Empty(Data.DemandCalcsEquations.Select());
+            Assert.Equal(1, Field<DataGrid>("calcVarGrid").CurrentRowIndex);
+            Assert.StartsWith("Steam = ?", Field<Label>("calcVarEqnID").Text);
+        }
+
+        [Fact]
         public void DeleteEquationRemovesItAfterConfirmation()
         {
             Dialogs.AnswerMessage(DialogResult.Yes, Captions);
