@@ -536,6 +536,7 @@ namespace BelneLia.ATUDFEEquationEditor
 			// The label width is made to fit the measured text, so a long description is not cut
 			// off.
 			demandCalcVar.Width = Convert.ToInt32(Math.Ceiling(g.MeasureString(demandCalcVar.Text,demandCalcVar.Font).Width));
+			g.Dispose();
 			m_DemandCalcID = m_DemandCalcID.Trim();
 
 			// Loads in ATUDataManager.Demand_Data.DemandCalcsEquations 
@@ -640,11 +641,11 @@ namespace BelneLia.ATUDFEEquationEditor
 			// Editor -- e.g. the variables should be in the form, e.g. "CF1, CF2, CF3..."
 			string[] strList = VariableNames.Split(',');
 			bool bNewVariables = false;
-			foreach(string strVal in strList)
+			foreach(string strName in strList)
 			{
-				// The variable names are not trimmed, so in "CF1, CF2" the second name keeps its
-				// leading space.
-				BelneLia.ATUDataManager.DemandData.DemandForecastingInputRow[] tmpRowCollection = (BelneLia.ATUDataManager.DemandData.DemandForecastingInputRow[])atudmDataManager.Demand_Data.DemandForecastingInput.Select("ID = '" + strVal + "'");
+				// The variable names are trimmed, so "CF1, CF2" names CF1 and CF2.
+				string strVal = strName.Trim();
+				BelneLia.ATUDataManager.DemandData.DemandForecastingInputRow[] tmpRowCollection = (BelneLia.ATUDataManager.DemandData.DemandForecastingInputRow[])atudmDataManager.Demand_Data.DemandForecastingInput.Select("ID = '" + strVal.Replace("'", "''") + "'");
 				if (tmpRowCollection.Length == 0)
 				{
 					// Create a new variable  - DemandForecastingInputs - ID is the variable name
@@ -710,7 +711,7 @@ namespace BelneLia.ATUDFEEquationEditor
 			// Returns variable mode information in DS_Demand_Data.tblModes 
 			String retStr = "";
 
-			BelneLia.ATUDataManager.DemandData.tblModeValuesRow[] modeValRowCollection = (BelneLia.ATUDataManager.DemandData.tblModeValuesRow[])atudmDataManager.Demand_Data.tblModeValues.Select("mode_ID = '" + modeVariable + "'");
+			BelneLia.ATUDataManager.DemandData.tblModeValuesRow[] modeValRowCollection = (BelneLia.ATUDataManager.DemandData.tblModeValuesRow[])atudmDataManager.Demand_Data.tblModeValues.Select("mode_ID = '" + modeVariable.Replace("'", "''") + "'");
 			foreach(BelneLia.ATUDataManager.DemandData.tblModeValuesRow modeValRow in modeValRowCollection)
 			{
 				if (modeValRow.RowState != System.Data.DataRowState.Deleted)
@@ -932,7 +933,7 @@ namespace BelneLia.ATUDFEEquationEditor
 				// Look up the equipment property with this equation's ID and, if there is exactly one,
 				// remember its internal unit for displaying evaluation results
 
-				BelneLia.ATUDataManager.ProfileData.tblEquipmentPropertiesRow[] varRowCollection = (BelneLia.ATUDataManager.ProfileData.tblEquipmentPropertiesRow[])BelneLia.ATUDataManager.DataManager.GetDataManager().Profile_Data.tblEquipmentProperties.Select("ID='" + currentRow["EqnID"].ToString() + "'");
+				BelneLia.ATUDataManager.ProfileData.tblEquipmentPropertiesRow[] varRowCollection = (BelneLia.ATUDataManager.ProfileData.tblEquipmentPropertiesRow[])BelneLia.ATUDataManager.DataManager.GetDataManager().Profile_Data.tblEquipmentProperties.Select("ID='" + currentRow["EqnID"].ToString().Replace("'", "''") + "'");
 				if (varRowCollection.Length == 1)
 				{
 					BelneLia.ATUDataManager.ProfileData.tblEquipmentPropertiesRow varRow = (BelneLia.ATUDataManager.ProfileData.tblEquipmentPropertiesRow)varRowCollection.GetValue(0);
@@ -991,6 +992,7 @@ namespace BelneLia.ATUDFEEquationEditor
 			// Add the MiscStatus key
 			Microsoft.Win32.RegistryKey status = k.CreateSubKey("MiscStatus");
 			status.SetValue("","131457");
+			status.Close();
 			
 			// Set the CodeBase value
 			Microsoft.Win32.RegistryKey typelib = k.OpenSubKey("InprocServer32",true);
@@ -1032,9 +1034,9 @@ namespace BelneLia.ATUDFEEquationEditor
 			// Remove the TYPELIB key
 			Microsoft.Win32.RegistryKey typelib = k.OpenSubKey("InprocServer32",true);
 
-			// These DeleteSubKey calls target the class key, not InprocServer32. The CodeBase
-			// value written at registration stays.
-			k.DeleteSubKey("CodeBase",false);
+			// CodeBase is a value under InprocServer32, the others are keys of the class.
+			typelib.DeleteValue("CodeBase",false);
+			typelib.Close();
 			k.DeleteSubKey("TypeLib",false);
 			k.DeleteSubKey("Version",false);
 
@@ -1090,7 +1092,7 @@ namespace BelneLia.ATUDFEEquationEditor
 		{
 			// Select does not see rows already marked deleted, so an ID whose variable was deleted
 			// counts as free again.
-			DataRow[] foundRows = m_VariableDefTable.Select("VarID = '" + ID + "'");
+			DataRow[] foundRows = m_VariableDefTable.Select("VarID = '" + ID.Replace("'", "''") + "'");
 			DataRow existingRow = null;
 			if (foundRows.Length != 0)
 				existingRow = foundRows[0];
@@ -1213,7 +1215,7 @@ namespace BelneLia.ATUDFEEquationEditor
 						// ".1"; for DFID "CF1" this looks up "CF1.1". The flag stays true once any
 						// input is found to have a period-1 row.
 						xinValID = dfid + ".1";
-						BelneLia.ATUDataManager.DemandData.XinValRow[] firstPeriodRows = (BelneLia.ATUDataManager.DemandData.XinValRow[])atudmDataManager.Demand_Data.XinVal.Select("ID='" + xinValID + "'");
+						BelneLia.ATUDataManager.DemandData.XinValRow[] firstPeriodRows = (BelneLia.ATUDataManager.DemandData.XinValRow[])atudmDataManager.Demand_Data.XinVal.Select("ID='" + xinValID.Replace("'", "''") + "'");
 						if (firstPeriodRows.Length > 0 && firstPeriodRows[0] != null)
 						{
 							hasPeriodValues = true;
@@ -1232,7 +1234,7 @@ namespace BelneLia.ATUDFEEquationEditor
 					if (hasPeriodValues)
 					{
 						xinValID = inputRow.ID + ".1";
-						BelneLia.ATUDataManager.DemandData.XinValRow[] firstPeriodRows = (BelneLia.ATUDataManager.DemandData.XinValRow[])atudmDataManager.Demand_Data.XinVal.Select("ID='" + xinValID + "'");
+						BelneLia.ATUDataManager.DemandData.XinValRow[] firstPeriodRows = (BelneLia.ATUDataManager.DemandData.XinValRow[])atudmDataManager.Demand_Data.XinVal.Select("ID='" + xinValID.Replace("'", "''") + "'");
 						if (firstPeriodRows.Length > 0 && firstPeriodRows[0] != null)
 						{
 							BelneLia.ATUDataManager.DemandData.XinValRow firstPeriodRow = firstPeriodRows[0];
@@ -1413,7 +1415,7 @@ namespace BelneLia.ATUDFEEquationEditor
 				string eqnID = cellValue.ToString();
 				try
 				{
-					DataRow[] eqnRows = atudmDataManager.Demand_Data.tblEquationDefinition.Select("eqnID = '" + eqnID + "'");
+					DataRow[] eqnRows = atudmDataManager.Demand_Data.tblEquationDefinition.Select("eqnID = '" + eqnID.Replace("'", "''") + "'");
 					// When Select finds no match, GetValue(0) on the empty array throws, and the
 					// catch turns that into a null result.
 					foundRow = (DataRow)eqnRows.GetValue(0);
@@ -1470,9 +1472,9 @@ namespace BelneLia.ATUDFEEquationEditor
 				// The ID must not be used by another equation or variable
 				if (atudmDataManager.Demand_Data.tblEquationDefinition.Rows.Count > 0)
 				{
-					// Each Select builds its filter by pasting the ID straight into a string. An
-					// ID that contains a quote character breaks the filter expression.
-					DataRow[] existingEqnRows = atudmDataManager.Demand_Data.tblEquationDefinition.Select("eqnID = '" + eqnID + "'");
+					// Each Select doubles the quote characters in the ID, so an ID that contains
+					// one still makes a valid filter expression.
+					DataRow[] existingEqnRows = atudmDataManager.Demand_Data.tblEquationDefinition.Select("eqnID = '" + eqnID.Replace("'", "''") + "'");
 					if (existingEqnRows.Length != 0)
 					{
 						MessageBox.Show("This equation ID already exists.  Please select a unique identifier for new equations.", "Duplicate Equation ID", MessageBoxButtons.OK, MessageBoxIcon.Hand);
@@ -1480,21 +1482,21 @@ namespace BelneLia.ATUDFEEquationEditor
 					}
 				}
 
-				BelneLia.ATUDataManager.DemandData.DemandForecastingInputRow[] inputRows = (BelneLia.ATUDataManager.DemandData.DemandForecastingInputRow[])atudmDataManager.Demand_Data.DemandForecastingInput.Select("ID = '" + eqnID + "'");
+				BelneLia.ATUDataManager.DemandData.DemandForecastingInputRow[] inputRows = (BelneLia.ATUDataManager.DemandData.DemandForecastingInputRow[])atudmDataManager.Demand_Data.DemandForecastingInput.Select("ID = '" + eqnID.Replace("'", "''") + "'");
 				if (inputRows.Length >= 1)
 				{
 					MessageBox.Show(this, "A production rate variable with this name already exists.", "Unable to create variable", MessageBoxButtons.OK, MessageBoxIcon.Hand);
 					return;
 				}
 
-				BelneLia.ATUDataManager.DemandData.tblModesRow[] modeRows = (BelneLia.ATUDataManager.DemandData.tblModesRow[])atudmDataManager.Demand_Data.tblModes.Select("mode_ID = '" + eqnID + "'");
+				BelneLia.ATUDataManager.DemandData.tblModesRow[] modeRows = (BelneLia.ATUDataManager.DemandData.tblModesRow[])atudmDataManager.Demand_Data.tblModes.Select("mode_ID = '" + eqnID.Replace("'", "''") + "'");
 				if (modeRows.Length >= 1)
 				{
 					MessageBox.Show(this, "A mode variable with this name already exists.", "Unable to create variable", MessageBoxButtons.OK, MessageBoxIcon.Hand);
 					return;
 				}
 
-				BelneLia.ATUDataManager.DemandData.tblUserVariablesRow[] userVarRows = (BelneLia.ATUDataManager.DemandData.tblUserVariablesRow[])atudmDataManager.Demand_Data.tblUserVariables.Select("VarID = '" + eqnID + "'");
+				BelneLia.ATUDataManager.DemandData.tblUserVariablesRow[] userVarRows = (BelneLia.ATUDataManager.DemandData.tblUserVariablesRow[])atudmDataManager.Demand_Data.tblUserVariables.Select("VarID = '" + eqnID.Replace("'", "''") + "'");
 				if (userVarRows.Length >= 1)
 				{
 					MessageBox.Show(this, "A user variable with this name already exists.", "Unable to create variable", MessageBoxButtons.OK, MessageBoxIcon.Hand);
@@ -1518,7 +1520,7 @@ namespace BelneLia.ATUDFEEquationEditor
 					// taken out again if this check fails.
 					if (!ProductAttributes.bProductIsECM)
 					{
-						BelneLia.ATUDataManager.ProfileData.tblDemandVarMapRow[] demandMapRows = (BelneLia.ATUDataManager.ProfileData.tblDemandVarMapRow[])atudmDataManager.Profile_Data.tblDemandVarMap.Select("EquipmentPropID = '" + eqnID + "'");
+						BelneLia.ATUDataManager.ProfileData.tblDemandVarMapRow[] demandMapRows = (BelneLia.ATUDataManager.ProfileData.tblDemandVarMapRow[])atudmDataManager.Profile_Data.tblDemandVarMap.Select("EquipmentPropID = '" + eqnID.Replace("'", "''") + "'");
 						if (demandMapRows.Length == 0)
 						{
 							MessageBox.Show(this, "No utility demand could be found with the id " + eqnID + ".", "Unable to add equation");
@@ -1578,15 +1580,15 @@ namespace BelneLia.ATUDFEEquationEditor
 			// Mirror the text in the viewer when it shows the same equation
 			DataRow currentRow = GetDatasetRowFromCurrentGridCell();
 			// The viewer repeats the editor text only while the grid row and the combo box name
-			// the same equation ID. Otherwise it is cleared here, so the viewer never shows stale
-			// text while this equation is being edited.
+			// the same equation ID. Otherwise it keeps showing its own equation's stored text.
 			if (currentRow != null && (string)currentRow["EqnID"] == (string)comboBoxDemVars.SelectedItem)
 			{
 				demandCalcEquation.TextBox.Text = calcVarEquation.TextBox.Text;
 			}
 			else
 			{
-				demandCalcEquation.TextBox.Text = "";
+				DataRow[] viewerRows = atudmDataManager.Demand_Data.tblEquationDefinition.Select("eqnID = '" + m_DemandCalcEquationID.Replace("'", "''") + "'");
+				demandCalcEquation.TextBox.Text = viewerRows.Length == 0 ? "" : viewerRows[0]["EqnString"].ToString();
 			}
 		}
 
@@ -1632,15 +1634,16 @@ namespace BelneLia.ATUDFEEquationEditor
 				return;
 			}
 
-			DataRow[] eqnRows = atudmDataManager.Demand_Data.tblEquationDefinition.Select("eqnID = '" + m_DemandCalcEquationID + "'");
-			// If Select returns nothing, GetValue(0) throws instead of returning null.
-			DataRow eqnRow = (DataRow)eqnRows.GetValue(0);
+			DataRow[] eqnRows = atudmDataManager.Demand_Data.tblEquationDefinition.Select("eqnID = '" + m_DemandCalcEquationID.Replace("'", "''") + "'");
+			// With no equation row for this ID, one is made for the viewer's text.
+			DataRow eqnRow = eqnRows.Length == 0 ? null : eqnRows[0];
 			if (eqnRow != null)
 			{
 				eqnRow["EqnString"] = demandCalcEquation.mtbText;
 			}
 			else
 			{
+				m_currentDemandCalcEquation = atudmDataManager.Demand_Data;
 				eqnRow = m_currentDemandCalcEquation.Tables[m_EqnDefTableName].NewRow();
 				eqnRow["EqnID"] = m_DemandCalcEquationID;
 				eqnRow["EqnDescription"] = m_DemandCalcEquationID + " equation";
@@ -1700,7 +1703,7 @@ namespace BelneLia.ATUDFEEquationEditor
 				if (result == DialogResult.Yes)
 				{
 					// Remove the demand calc that uses this equation
-					DataRow[] demandCalcRows = atudmDataManager.Demand_Data.DemandCalcsEquations.Select("DemandVarEquationID = '" + currentRow["eqnID"] + "'");
+					DataRow[] demandCalcRows = atudmDataManager.Demand_Data.DemandCalcsEquations.Select("DemandVarEquationID = '" + currentRow["eqnID"].ToString().Replace("'", "''") + "'");
 					if (demandCalcRows.Length != 0)
 					{
 						DataRow demandCalcRow = (DataRow)demandCalcRows.GetValue(0);
@@ -1708,7 +1711,7 @@ namespace BelneLia.ATUDFEEquationEditor
 					}
 
 					// Remove the equation definition
-					DataRow[] eqnRows = atudmDataManager.Demand_Data.tblEquationDefinition.Select("EqnID = '" + currentRow["eqnID"] + "'");
+					DataRow[] eqnRows = atudmDataManager.Demand_Data.tblEquationDefinition.Select("EqnID = '" + currentRow["eqnID"].ToString().Replace("'", "''") + "'");
 					if (eqnRows.Length != 0)
 					{
 						DataRow eqnRow = (DataRow)eqnRows.GetValue(0);
@@ -2089,9 +2092,9 @@ namespace BelneLia.ATUDFEEquationEditor
 			{
 				throw new System.Exception("Missing registry key - unable to connect to " + DataValue + ".");
 			}
-			// No ';' is placed between the two parts; a provider "P" and a source "S" give
-			// "Provider=PData Source=S".
-			return "Provider=" + provider + "Data Source=" + dataSource;
+			// The provider value names the server, and the data file's name without folder or
+			// extension is the catalog: "P" and "C:\data\S.mdf" give "Data Source=P;Initial Catalog=S;...".
+			return "Data Source=" + provider + ";Initial Catalog=" + System.IO.Path.GetFileNameWithoutExtension(dataSource) + ";Integrated Security=SSPI";
 		}
 
 		private void populateCalcVarGrid()
@@ -2138,7 +2141,7 @@ namespace BelneLia.ATUDFEEquationEditor
 
 		private bool IsDemandEquation(string sDemandEquationID)
 		{
-			DataRow[] demandCalcRows = atudmDataManager.Demand_Data.DemandCalcsEquations.Select("DemandVarEquationID = '" + sDemandEquationID + "'");
+			DataRow[] demandCalcRows = atudmDataManager.Demand_Data.DemandCalcsEquations.Select("DemandVarEquationID = '" + sDemandEquationID.Replace("'", "''") + "'");
 			if (demandCalcRows.Length != 0)
 			{
 				return true;
@@ -2151,6 +2154,7 @@ namespace BelneLia.ATUDFEEquationEditor
 			if (MessageBox.Show(this, "Are you sure you want to discard any changes since the last save?", "Demand Forecasting Equation Editor", MessageBoxButtons.YesNo) == DialogResult.Yes)
 			{
 				atudmDataManager.Demand_Data.RejectChanges();
+				PopulateControl();
 				anyChangeMade = false;
 				anyUserVarChangeMade = false;
 			}
@@ -2165,7 +2169,7 @@ namespace BelneLia.ATUDFEEquationEditor
 				m_DemandCalcDescription = comboBoxDemVars.SelectedItem.ToString();
 				// The selected item is stored both as the description and as the equation ID, and
 				// that ID is then looked up in the equation table.
-				eqnRows = (BelneLia.ATUDataManager.DemandData.tblEquationDefinitionRow[])atudmDataManager.Demand_Data.tblEquationDefinition.Select("eqnID = '" + m_DemandCalcDescription + "'");
+				eqnRows = (BelneLia.ATUDataManager.DemandData.tblEquationDefinitionRow[])atudmDataManager.Demand_Data.tblEquationDefinition.Select("eqnID = '" + m_DemandCalcDescription.Replace("'", "''") + "'");
 			}
 
 			if (eqnRows != null && eqnRows.Length != 0)
@@ -2176,7 +2180,7 @@ namespace BelneLia.ATUDFEEquationEditor
 				demandCalcVar.Text = m_DemandCalcEquationID + " = ? (Please press evaluate to evaluate this equation.)";
 
 				// Remember the internal unit of the matching equipment property
-				BelneLia.ATUDataManager.ProfileData.tblEquipmentPropertiesRow[] varRowCollection = (BelneLia.ATUDataManager.ProfileData.tblEquipmentPropertiesRow[])BelneLia.ATUDataManager.DataManager.GetDataManager().Profile_Data.tblEquipmentProperties.Select("ID='" + m_DemandCalcEquationID + "'");
+				BelneLia.ATUDataManager.ProfileData.tblEquipmentPropertiesRow[] varRowCollection = (BelneLia.ATUDataManager.ProfileData.tblEquipmentPropertiesRow[])BelneLia.ATUDataManager.DataManager.GetDataManager().Profile_Data.tblEquipmentProperties.Select("ID='" + m_DemandCalcEquationID.Replace("'", "''") + "'");
 				if (varRowCollection.Length == 1)
 				{
 					BelneLia.ATUDataManager.ProfileData.tblEquipmentPropertiesRow varRow = (BelneLia.ATUDataManager.ProfileData.tblEquipmentPropertiesRow)varRowCollection.GetValue(0);
@@ -2193,7 +2197,7 @@ namespace BelneLia.ATUDFEEquationEditor
 				return;
 			}
 
-			BelneLia.ATUDataManager.DemandData.tblEquationDefinitionRow[] eqnRows = (BelneLia.ATUDataManager.DemandData.tblEquationDefinitionRow[])atudmDataManager.Demand_Data.tblEquationDefinition.Select("eqnID = '" + currentRow["EqnID"].ToString() + "'");
+			BelneLia.ATUDataManager.DemandData.tblEquationDefinitionRow[] eqnRows = (BelneLia.ATUDataManager.DemandData.tblEquationDefinitionRow[])atudmDataManager.Demand_Data.tblEquationDefinition.Select("eqnID = '" + currentRow["EqnID"].ToString().Replace("'", "''") + "'");
 			if (eqnRows.Length != 1)
 			{
 				// An edit needs exactly one equation row with this ID.
@@ -2207,7 +2211,7 @@ namespace BelneLia.ATUDFEEquationEditor
 			// The grid table has no EqnDescription column, so this indexer lookup throws.
 			editForm.Description = currentRow["EqnDescription"].ToString();
 
-			BelneLia.ATUDataManager.DemandData.DemandCalcsEquationsRow[] demandCalcRows = (BelneLia.ATUDataManager.DemandData.DemandCalcsEquationsRow[])atudmDataManager.Demand_Data.DemandCalcsEquations.Select("DemandVarID = '" + editForm.ID + "'");
+			BelneLia.ATUDataManager.DemandData.DemandCalcsEquationsRow[] demandCalcRows = (BelneLia.ATUDataManager.DemandData.DemandCalcsEquationsRow[])atudmDataManager.Demand_Data.DemandCalcsEquations.Select("DemandVarID = '" + editForm.ID.Replace("'", "''") + "'");
 			if (demandCalcRows.Length == 0)
 				editForm.DemandVariable = false;
 			else
@@ -2227,10 +2231,10 @@ namespace BelneLia.ATUDFEEquationEditor
 				// Change of ID
 				if (editForm.ID != currentRow["EqnID"].ToString())
 				{
-					BelneLia.ATUDataManager.DemandData.tblEquationDefinitionRow[] sameEqnRows = (BelneLia.ATUDataManager.DemandData.tblEquationDefinitionRow[])atudmDataManager.Demand_Data.tblEquationDefinition.Select("eqnID = '" + editForm.ID + "'");
-					BelneLia.ATUDataManager.DemandData.tblUserVariablesRow[] sameUserVarRows = (BelneLia.ATUDataManager.DemandData.tblUserVariablesRow[])atudmDataManager.Demand_Data.tblUserVariables.Select("varID = '" + editForm.ID + "'");
-					BelneLia.ATUDataManager.DemandData.DemandForecastingInputRow[] sameInputRows = (BelneLia.ATUDataManager.DemandData.DemandForecastingInputRow[])atudmDataManager.Demand_Data.DemandForecastingInput.Select("ID = '" + editForm.ID + "'");
-					BelneLia.ATUDataManager.DemandData.tblModesRow[] sameModeRows = (BelneLia.ATUDataManager.DemandData.tblModesRow[])atudmDataManager.Demand_Data.tblModes.Select("mode_ID = '" + editForm.ID + "'");
+					BelneLia.ATUDataManager.DemandData.tblEquationDefinitionRow[] sameEqnRows = (BelneLia.ATUDataManager.DemandData.tblEquationDefinitionRow[])atudmDataManager.Demand_Data.tblEquationDefinition.Select("eqnID = '" + editForm.ID.Replace("'", "''") + "'");
+					BelneLia.ATUDataManager.DemandData.tblUserVariablesRow[] sameUserVarRows = (BelneLia.ATUDataManager.DemandData.tblUserVariablesRow[])atudmDataManager.Demand_Data.tblUserVariables.Select("varID = '" + editForm.ID.Replace("'", "''") + "'");
+					BelneLia.ATUDataManager.DemandData.DemandForecastingInputRow[] sameInputRows = (BelneLia.ATUDataManager.DemandData.DemandForecastingInputRow[])atudmDataManager.Demand_Data.DemandForecastingInput.Select("ID = '" + editForm.ID.Replace("'", "''") + "'");
+					BelneLia.ATUDataManager.DemandData.tblModesRow[] sameModeRows = (BelneLia.ATUDataManager.DemandData.tblModesRow[])atudmDataManager.Demand_Data.tblModes.Select("mode_ID = '" + editForm.ID.Replace("'", "''") + "'");
 
 					// A new ID has to be unused by any equation, user variable, production rate
 					// input or mode.
@@ -2242,7 +2246,7 @@ namespace BelneLia.ATUDFEEquationEditor
 					{
 						if (!ProductAttributes.bProductIsECM)
 						{
-							BelneLia.ATUDataManager.ProfileData.tblDemandVarMapRow[] demandMapRows = (BelneLia.ATUDataManager.ProfileData.tblDemandVarMapRow[])atudmDataManager.Profile_Data.tblDemandVarMap.Select("EquipmentPropID = '" + editForm.ID + "'");
+							BelneLia.ATUDataManager.ProfileData.tblDemandVarMapRow[] demandMapRows = (BelneLia.ATUDataManager.ProfileData.tblDemandVarMapRow[])atudmDataManager.Profile_Data.tblDemandVarMap.Select("EquipmentPropID = '" + editForm.ID.Replace("'", "''") + "'");
 							if (demandMapRows.Length == 0)
 							{
 								MessageBox.Show(this, "No utility demand could be found with the id " + editForm.ID + ".", "Unable to set equation as utility demand");
@@ -2292,7 +2296,7 @@ namespace BelneLia.ATUDFEEquationEditor
 					{
 						if (!ProductAttributes.bProductIsECM)
 						{
-							BelneLia.ATUDataManager.ProfileData.tblDemandVarMapRow[] demandMapRows = (BelneLia.ATUDataManager.ProfileData.tblDemandVarMapRow[])atudmDataManager.Profile_Data.tblDemandVarMap.Select("EquipmentPropID = '" + editForm.ID + "'");
+							BelneLia.ATUDataManager.ProfileData.tblDemandVarMapRow[] demandMapRows = (BelneLia.ATUDataManager.ProfileData.tblDemandVarMapRow[])atudmDataManager.Profile_Data.tblDemandVarMap.Select("EquipmentPropID = '" + editForm.ID.Replace("'", "''") + "'");
 							if (demandMapRows.Length == 0)
 							{
 								MessageBox.Show(this, "No utility demand could be found with the id " + editForm.ID + ".", "Unable to set equation as utility demand");
@@ -2316,7 +2320,7 @@ namespace BelneLia.ATUDFEEquationEditor
 					else
 					{
 						// An ID change that succeeded has renamed the demand calc row with the equation.
-						BelneLia.ATUDataManager.DemandData.DemandCalcsEquationsRow[] oldDemandCalcRows = (BelneLia.ATUDataManager.DemandData.DemandCalcsEquationsRow[])atudmDataManager.Demand_Data.DemandCalcsEquations.Select("DemandVarID = '" + editForm.ID + "'");
+						BelneLia.ATUDataManager.DemandData.DemandCalcsEquationsRow[] oldDemandCalcRows = (BelneLia.ATUDataManager.DemandData.DemandCalcsEquationsRow[])atudmDataManager.Demand_Data.DemandCalcsEquations.Select("DemandVarID = '" + editForm.ID.Replace("'", "''") + "'");
 						BelneLia.ATUDataManager.DemandData.DemandCalcsEquationsRow oldDemandCalcRow = (BelneLia.ATUDataManager.DemandData.DemandCalcsEquationsRow)oldDemandCalcRows.GetValue(0);
 						oldDemandCalcRow.Delete();
 					}

@@ -175,7 +175,7 @@ namespace BelneLia.ATUDFEEquationEditor
 				// The equation ID is trimmed here. Definitions are matched against that trimmed
 				// value, so a stored eqnID with padding would not match.
 				string deqnID = row.DemandVarEquationID.Trim();
-				DemandData.tblEquationDefinitionRow[] rows = (DemandData.tblEquationDefinitionRow [])(m_oDemandData.tblEquationDefinition.Select("eqnID = '" + deqnID + "'"));
+				DemandData.tblEquationDefinitionRow[] rows = (DemandData.tblEquationDefinitionRow [])(m_oDemandData.tblEquationDefinition.Select("eqnID = '" + deqnID.Replace("'", "''") + "'"));
 				if (rows.Length != 1)
 					return false;
 			}
@@ -866,7 +866,7 @@ namespace BelneLia.ATUDFEEquationEditor
 					ndr[1] = modeRow.Legend;
                     // Get the first period to determine the default mode setting
 					DemandData.PeriodModesRow [] periodRows = 
-						(DemandData.PeriodModesRow[])(m_oDemandData.PeriodModes.Select("mode_ID = '" + modeRow.mode_ID + "' AND Period_ID = 'Period1'"));
+						(DemandData.PeriodModesRow[])(m_oDemandData.PeriodModes.Select("mode_ID = '" + modeRow.mode_ID.Replace("'", "''") + "' AND Period_ID = 'Period1'"));
 					
 					if (periodRows.Length == 0)
 					{
@@ -892,7 +892,7 @@ namespace BelneLia.ATUDFEEquationEditor
 					ndr[0] = dFInRow.ID;
 					ndr[1] = dFInRow.Legend;
 					DemandData.XinValRow [] xInValRows = 
-						(DemandData.XinValRow[])(m_oDemandData.XinVal.Select("DFID = '" + dFInRow.ID + "' AND PeriodID = 'Period1'"));
+						(DemandData.XinValRow[])(m_oDemandData.XinVal.Select("DFID = '" + dFInRow.ID.Replace("'", "''") + "' AND PeriodID = 'Period1'"));
 					
 					if (xInValRows.Length == 0)
 					{

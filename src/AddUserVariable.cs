@@ -524,9 +524,9 @@ namespace BelneLia.ATUDFEEquationEditor
 
         private void btnOK_Click(object sender, EventArgs e)
         {
-            // Either value box counts, so text left in the hidden box also satisfies this check.
-            // Production and mode variables get stricter checks below.
-            if ((varID.Text.Length == 0) || (varValue.Text.Length == 0 && textBoxNumeric.Text.Length == 0))
+            // Only the value box of the checked type counts. Production and mode variables get
+            // stricter checks below.
+            if ((varID.Text.Length == 0) || (radioMode.Checked ? varValue.Text : textBoxNumeric.Text).Length == 0)
             {
                 string message = "You must supply a variable ID and a variable value.";
                 MessageBox.Show(message, "Missing Values", MessageBoxButtons.OK, MessageBoxIcon.Hand);

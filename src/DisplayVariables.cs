@@ -293,7 +293,7 @@ namespace BelneLia.ATUDFEEquationEditor
 					// No two variables should be named the same, regardless of type.  
 					// Check for this now.
 					DemandData.DemandForecastingInputRow[] rInputs
-						= (DemandData.DemandForecastingInputRow[])atdmDataManager.Demand_Data.DemandForecastingInput.Select("ID = '" + ID + "'");
+						= (DemandData.DemandForecastingInputRow[])atdmDataManager.Demand_Data.DemandForecastingInput.Select("ID = '" + ID.Replace("'", "''") + "'");
 					if(rInputs.Length >= 1)
 					{
 						result = MessageBox.Show(this, "A production rate variable with this name already exists."
@@ -303,7 +303,7 @@ namespace BelneLia.ATUDFEEquationEditor
 					else
 					{
 						DemandData.tblModesRow[] rModes 
-							= (DemandData.tblModesRow[])atdmDataManager.Demand_Data.tblModes.Select("mode_ID = '" + ID + "'");
+							= (DemandData.tblModesRow[])atdmDataManager.Demand_Data.tblModes.Select("mode_ID = '" + ID.Replace("'", "''") + "'");
 						if(rModes.Length >= 1)
 						{
 							result = MessageBox.Show(this, "A mode variable with this name already exists."
@@ -313,7 +313,7 @@ namespace BelneLia.ATUDFEEquationEditor
 						else
 						{
 							DemandData.tblUserVariablesRow[] rUserVariables
-								= (DemandData.tblUserVariablesRow[])atdmDataManager.Demand_Data.tblUserVariables.Select("VarID = '" + ID + "'");
+								= (DemandData.tblUserVariablesRow[])atdmDataManager.Demand_Data.tblUserVariables.Select("VarID = '" + ID.Replace("'", "''") + "'");
 							if(rUserVariables.Length >= 1)
 							{
 								result = MessageBox.Show(this, "A user variable with this name already exists."
@@ -324,7 +324,7 @@ namespace BelneLia.ATUDFEEquationEditor
 							{
 								if(atdmDataManager.Demand_Data.tblEquationDefinition.Rows.Count > 0)
 								{
-									DataRow[] foundRows = atdmDataManager.Demand_Data.tblEquationDefinition.Select("eqnID = '" + ID + "'");
+									DataRow[] foundRows = atdmDataManager.Demand_Data.tblEquationDefinition.Select("eqnID = '" + ID.Replace("'", "''") + "'");
 									if(foundRows.Length != 0)
 									{
 										MessageBox.Show("An equation with this name already exists.  Please select a unique identifier for the new variable.", "Unable to create variable...", MessageBoxButtons.OK, MessageBoxIcon.Error);
@@ -410,7 +410,6 @@ namespace BelneLia.ATUDFEEquationEditor
 			m_userVarChanged = true;
 			populateVariableTable();
 			Initialize_Grid();
-			m_userVarChanged = false;
 		}
 
 		/// <summary>
@@ -476,7 +475,7 @@ namespace BelneLia.ATUDFEEquationEditor
 						r["varID"] = modeRow.mode_ID;
 						r["varDesc"] = modeRow.Legend;
 						DemandData.PeriodModesRow[] pMode 
-							= (DemandData.PeriodModesRow[])atdmDataManager.Demand_Data.PeriodModes.Select("mode_ID = '" + modeRow.mode_ID + "' AND Period_ID = 'Period1'");
+							= (DemandData.PeriodModesRow[])atdmDataManager.Demand_Data.PeriodModes.Select("mode_ID = '" + modeRow.mode_ID.Replace("'", "''") + "' AND Period_ID = 'Period1'");
 						if(pMode.Length == 0)
 							r["varValue"] = modeRow.DefaultValue.Substring(modeRow.DefaultValue.IndexOf(".") +1);
 						else
@@ -499,7 +498,7 @@ namespace BelneLia.ATUDFEEquationEditor
 						r["varID"] = cRow.ID;
 						r["varDesc"] = cRow.Legend;
 						DemandData.XinValRow[] aCXRow 
-							= (DemandData.XinValRow[])atdmDataManager.Demand_Data.XinVal.Select("DFID = '" + cRow.ID + "' AND PeriodID = 'Period1'");
+							= (DemandData.XinValRow[])atdmDataManager.Demand_Data.XinVal.Select("DFID = '" + cRow.ID.Replace("'", "''") + "' AND PeriodID = 'Period1'");
 						if(aCXRow.Length == 0)
 							r["varValue"] = cRow.DefaultXVal;
 						else
@@ -637,7 +636,7 @@ namespace BelneLia.ATUDFEEquationEditor
 				{
 					ValueList valList = new ValueList();
 					foreach (DemandData.tblModeValuesRow varModeRow in 
-						(DemandData.tblModeValuesRow[])atdmDataManager.Demand_Data.tblModeValues.Select("mode_ID='" + row.Cells["varID"].Value.ToString() + "'"))
+						(DemandData.tblModeValuesRow[])atdmDataManager.Demand_Data.tblModeValues.Select("mode_ID='" + row.Cells["varID"].Value.ToString().Replace("'", "''") + "'"))
 					{
 						valList.ValueListItems.Add(varModeRow.ID, varModeRow.ValueString);
 					}
@@ -665,7 +664,7 @@ namespace BelneLia.ATUDFEEquationEditor
 				(DemandData.PeriodRow[])atdmDataManager.Demand_Data.Period.Select("PeriodNo = 1");
 			DemandData.PeriodRow pRow = rPeriods[0];
 			DemandData.PeriodModesRow[] PModes = 
-				(DemandData.PeriodModesRow[])atdmDataManager.Demand_Data.PeriodModes.Select("PeriodMode_ID = '" + pRow.PeriodID + "." + e.Cell.Row.Cells["varID"].Value.ToString() + "'");
+				(DemandData.PeriodModesRow[])atdmDataManager.Demand_Data.PeriodModes.Select("PeriodMode_ID = '" + pRow.PeriodID + "." + e.Cell.Row.Cells["varID"].Value.ToString().Replace("'", "''") + "'");
 			DemandData.PeriodModesRow PMode = PModes[0];
 			PMode.ModeValueID = string.Format("{0}.{1}", PMode.mode_ID, e.Cell.Text);
 			m_userVarChanged = true;
@@ -681,12 +680,12 @@ namespace BelneLia.ATUDFEEquationEditor
 			{
 				string varID = e.Cell.Row.Cells["varID"].Value.ToString();
 				DemandData.DemandForecastingInputRow[] rRows 
-					= (DemandData.DemandForecastingInputRow[])atdmDataManager.Demand_Data.DemandForecastingInput.Select("ID='" + varID + "'");
+					= (DemandData.DemandForecastingInputRow[])atdmDataManager.Demand_Data.DemandForecastingInput.Select("ID='" + varID.Replace("'", "''") + "'");
 				if(rRows.Length != 0 && rRows[0].RowState != DataRowState.Deleted)
 				{
 
 					DemandData.XinValRow[] rXRows 
-						= (DemandData.XinValRow[])atdmDataManager.Demand_Data.XinVal.Select("DFID = '" + varID + "' AND PeriodID = 'Period1'");
+						= (DemandData.XinValRow[])atdmDataManager.Demand_Data.XinVal.Select("DFID = '" + varID.Replace("'", "''") + "' AND PeriodID = 'Period1'");
 					if(rXRows.Length == 0)
 					{
 						rRows[0].DefaultXVal = System.Convert.ToDouble(e.Cell.Value);
@@ -703,7 +702,7 @@ namespace BelneLia.ATUDFEEquationEditor
 			{
 				string varID = e.Cell.Row.Cells["varID"].Value.ToString();
 				DemandData.tblUserVariablesRow[] rUserVariableRows 
-					= (DemandData.tblUserVariablesRow[])atdmDataManager.Demand_Data.tblUserVariables.Select("VarID = '" + varID + "'");
+					= (DemandData.tblUserVariablesRow[])atdmDataManager.Demand_Data.tblUserVariables.Select("VarID = '" + varID.Replace("'", "''") + "'");
 				if(rUserVariableRows.Length == 1)
 				{
 					rUserVariableRows[0].VarValue = e.Cell.Row.Cells["varValue"].Value.ToString();
@@ -736,37 +735,37 @@ namespace BelneLia.ATUDFEEquationEditor
 						{
 							case VariableType.VAR_PRODUCTIONRATE:
 								DemandData.XinValRow[] RXinValrow 
-									= (DemandData.XinValRow[])atdmDataManager.Demand_Data.XinVal.Select("DFID = '" + row.Cells["varID"].Value.ToString() + "'");
+									= (DemandData.XinValRow[])atdmDataManager.Demand_Data.XinVal.Select("DFID = '" + row.Cells["varID"].Value.ToString().Replace("'", "''") + "'");
 								foreach(DemandData.XinValRow r in RXinValrow)
 								{
 									r.Delete();
 								}
 								DemandData.DemandForecastingInputRow[] RDFIRow 
-									= (DemandData.DemandForecastingInputRow[])atdmDataManager.Demand_Data.DemandForecastingInput.Select("ID = '" + row.Cells["varID"].Value.ToString() + "'");
+									= (DemandData.DemandForecastingInputRow[])atdmDataManager.Demand_Data.DemandForecastingInput.Select("ID = '" + row.Cells["varID"].Value.ToString().Replace("'", "''") + "'");
 								DemandData.DemandForecastingInputRow dRow = RDFIRow[0];
 								dRow.Delete();
 								break;
 							case VariableType.VAR_MODE:
 								DemandData.PeriodModesRow[] RPeriodModesRow 
-									= (DemandData.PeriodModesRow[])atdmDataManager.Demand_Data.PeriodModes.Select("mode_ID = '" + row.Cells["varID"].Value.ToString() + "'");
+									= (DemandData.PeriodModesRow[])atdmDataManager.Demand_Data.PeriodModes.Select("mode_ID = '" + row.Cells["varID"].Value.ToString().Replace("'", "''") + "'");
 								foreach(DemandData.PeriodModesRow r in RPeriodModesRow)
 								{
 									r.Delete();
 								}
 								DemandData.tblModeValuesRow[] RModeValueRow 
-									= (DemandData.tblModeValuesRow[])atdmDataManager.Demand_Data.tblModeValues.Select("mode_ID = '" + row.Cells["varID"].Value.ToString() + "'");
+									= (DemandData.tblModeValuesRow[])atdmDataManager.Demand_Data.tblModeValues.Select("mode_ID = '" + row.Cells["varID"].Value.ToString().Replace("'", "''") + "'");
 								foreach(DemandData.tblModeValuesRow r in RModeValueRow)
 								{
 									r.Delete();
 								}
 								DemandData.tblModesRow[] RModes = 
-									(DemandData.tblModesRow[])atdmDataManager.Demand_Data.tblModes.Select("mode_ID = '" + row.Cells["varID"].Value.ToString() + "'");
+									(DemandData.tblModesRow[])atdmDataManager.Demand_Data.tblModes.Select("mode_ID = '" + row.Cells["varID"].Value.ToString().Replace("'", "''") + "'");
 								DemandData.tblModesRow mRow = RModes[0];
 								mRow.Delete();
 								break;
 							default:
 								DemandData.tblUserVariablesRow[] RUserVariablesRow 
-									= (DemandData.tblUserVariablesRow[])atdmDataManager.Demand_Data.tblUserVariables.Select("VarID = '" + row.Cells["varID"].Value.ToString() + "'");
+									= (DemandData.tblUserVariablesRow[])atdmDataManager.Demand_Data.tblUserVariables.Select("VarID = '" + row.Cells["varID"].Value.ToString().Replace("'", "''") + "'");
 								DemandData.tblUserVariablesRow aRow = RUserVariablesRow[0];
 								aRow.Delete();
 								break;

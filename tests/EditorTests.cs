@@ -84,6 +84,18 @@ namespace Tests
         }
 
         [Fact]
+        public void EditingAnotherEquationLeavesTheViewersEquationAsStored()
+        {
+            Pick(1);
+            EditorText = "[CF1] * 3";
+            Field<BelneLia.IntellisenseBox.MagicTextBox>("demandCalcEquation").TextBox.Focus();
+            Field<Button>("btnOK").Focus();
+            Application.DoEvents();
+            Assert.Equal("[CF1] * 2", Field<BelneLia.IntellisenseBox.MagicTextBox>("demandCalcEquation").mtbText);
+            Assert.Equal("[CF1] * 2", Data.tblEquationDefinition.Rows[0]["EqnString"]);
+        }
+
+        [Fact]
         public void DeleteEquationRemovesItAfterConfirmation()
         {
             Dialogs.AnswerMessage(DialogResult.Yes, Captions);
@@ -172,18 +184,25 @@ namespace Tests
         }
 
         [Fact]
-        public void RevertDiscardsChangesAfterConfirmation()
+        public void RevertDiscardsChangesAfterConfirmationAndShowsTheDataAgain()
         {
-            Data.tblUserVariables.Rows[0]["VarValue"] = "6";
+            Dialogs.Answer<AddEquationForm>(f =>
+            {
+                f.ID = "Power";
+                Dialogs.Click(f, "btnOK");
+            });
+            Click("btnAdd");
             Dialogs.AnswerMessage(DialogResult.Yes);
             Field<MenuItem>("menuItemRevert").PerformClick();
             Assert.False(Control.ChangesToBeSaved());
+            Assert.Equal(2, ((DataView)Field<DataGrid>("calcVarGrid").DataSource).Count);
+            Assert.Equal(new object[] { "Base", "Steam" }, Field<ComboBox>("comboBoxDemVars").Items.Cast<object>());
         }
 
         [Fact]
         public void HostCallsReportAndSaveTheVariables()
         {
-            Assert.True(Control.SetInputVariables("CF1,CF9"));
+            Assert.True(Control.SetInputVariables("CF1, CF9"));
             Assert.Equal(new[] { "CF9.1", "CF9.2" }, Data.XinVal.Select("DFID = 'CF9'").Select(r => r["ID"]));
             Assert.Equal("M1", Control.GetModeVariables());
             Assert.Equal("M1.On=On,M1.Off=Off", Control.GetModeVariableValues("M1"));
@@ -240,6 +259,25 @@ namespace Tests
             Click("btnAdd");
             Assert.Equal(new[] { "Missing Values" }, Captions);
             Assert.Equal(2, Data.tblEquationDefinition.Rows.Count);
+        }
+    }
+
+    /// <summary>The editor over a demand variable whose equation is not written yet.</summary>
+    public class EditorWithNoEquationsTests : EditorTest
+    {
+        public EditorWithNoEquationsTests() : base("DELETE FROM tblEquationDefinition;")
+        {
+        }
+
+        [Fact]
+        public void LeavingTheViewerMakesTheDemandVariablesEquation()
+        {
+            Control.Initialize("Steam", "Steam demand", "");
+            Control.PopulateControl();
+            Field<BelneLia.IntellisenseBox.MagicTextBox>("demandCalcEquation").TextBox.Focus();
+            Field<Button>("btnOK").Focus();
+            Application.DoEvents();
+            Assert.Equal(new object[] { "Steam equation", "" }, Data.tblEquationDefinition.Select("EqnID = 'Steam'").Single().ItemArray.Skip(2));
         }
     }
 }

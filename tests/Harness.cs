@@ -132,9 +132,14 @@ INSERT INTO DemandCalcsEquations VALUES ('Steam', 'Steam');";
             Application.ThreadException += (s, e) => System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(e.Exception).Throw();
         }
 
-        protected EditorTest()
+        protected EditorTest() : this("")
         {
-            Database.Fresh();
+        }
+
+        /// <summary>The editor over the test rows with moreRows run after them.</summary>
+        protected EditorTest(string moreRows)
+        {
+            Database.Fresh(moreRows);
             Editor = new ATUDFEEquationEditor();
             Window.ClientSize = Editor.Size;
             Window.Controls.Add(Editor);

@@ -98,7 +98,7 @@ namespace Tests
                 {
                     Dialogs.Answer<AddUserVariable>(a =>
                     {
-                        a.VariableID = type == VariableType.VAR_USER ? "Eff" : "CF2";
+                        a.VariableID = type == VariableType.VAR_USER ? "O'Hara" : "CF2";
                         a.VariableType = type;
                         a.VariableValue = "4";
                         a.DefaultValue = "1";
@@ -106,8 +106,10 @@ namespace Tests
                     });
                     Dialogs.Click(f, "btnAdd");
                 }
+                Assert.True(f.UserVariableChanged);
             });
-            Assert.Equal("4", Data.tblUserVariables.Rows.Find("Eff")["VarValue"]);
+            Assert.Equal("4", Data.tblUserVariables.Rows.Find("O'Hara")["VarValue"]);
+            Assert.Contains("O'Hara", Offered("calcVarEquation"));
             Assert.Equal(new object[] { 4.0, 1.0 }, Data.XinVal.Select("DFID = 'CF2'", "ID").Select(r => r["X"]));
             Assert.Equal(1.0, Data.DemandForecastingInput.Rows.Find("CF2")["DefaultXVal"]);
         }
