@@ -265,15 +265,13 @@ namespace Tests
     /// <summary>The editor over a demand variable whose equation is not written yet.</summary>
     public class EditorWithNoEquationsTests : EditorTest
     {
-        public EditorWithNoEquationsTests() : base("DELETE FROM tblEquationDefinition;")
+        public EditorWithNoEquationsTests() : base("DELETE FROM tblEquationDefinition;", "Steam")
         {
         }
 
         [Fact]
         public void LeavingTheViewerMakesTheDemandVariablesEquation()
         {
-            Control.Initialize("Steam", "Steam demand", "");
-            Control.PopulateControl();
             Field<BelneLia.IntellisenseBox.MagicTextBox>("demandCalcEquation").TextBox.Focus();
             Field<Button>("btnOK").Focus();
             Application.DoEvents();

@@ -132,18 +132,18 @@ INSERT INTO DemandCalcsEquations VALUES ('Steam', 'Steam');";
             Application.ThreadException += (s, e) => System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(e.Exception).Throw();
         }
 
-        protected EditorTest() : this("")
+        protected EditorTest() : this("", "")
         {
         }
 
-        /// <summary>The editor over the test rows with moreRows run after them.</summary>
-        protected EditorTest(string moreRows)
+        /// <summary>The editor on demandCalcID, over the test rows with moreRows run after them.</summary>
+        protected EditorTest(string moreRows, string demandCalcID)
         {
             Database.Fresh(moreRows);
             Editor = new ATUDFEEquationEditor();
             Window.ClientSize = Editor.Size;
             Window.Controls.Add(Editor);
-            Control.Initialize("", "", "");
+            Control.Initialize(demandCalcID, "", "");
             Control.PopulateControl();
             Window.Show();
             Application.DoEvents();
