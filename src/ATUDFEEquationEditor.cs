@@ -936,7 +936,7 @@ namespace BelneLia.ATUDFEEquationEditor
 				BelneLia.ATUDataManager.ProfileData.tblEquipmentPropertiesRow[] varRowCollection = (BelneLia.ATUDataManager.ProfileData.tblEquipmentPropertiesRow[])BelneLia.ATUDataManager.DataManager.GetDataManager().Profile_Data.tblEquipmentProperties.Select("ID='" + currentRow["EqnID"].ToString().Replace("'", "''") + "'");
 				if (varRowCollection.Length == 1)
 				{
-					BelneLia.ATUDataManager.ProfileData.tblEquipmentPropertiesRow varRow = (BelneLia.ATUDataManager.ProfileData.tblEquipmentPropertiesRow)varRowCollection.GetValue(0);
+					BelneLia.ATUDataManager.ProfileData.tblEquipmentPropertiesRow varRow = varRowCollection[0];
 					m_sUnit = BelneLia.ATUDataManager.DataManager.GetDataManager().GetInternalUnit(varRow.UnitsId);
 				}
 			}
@@ -1416,9 +1416,9 @@ namespace BelneLia.ATUDFEEquationEditor
 				try
 				{
 					DataRow[] eqnRows = atudmDataManager.Demand_Data.tblEquationDefinition.Select("eqnID = '" + eqnID.Replace("'", "''") + "'");
-					// When Select finds no match, GetValue(0) on the empty array throws, and the
+					// When Select finds no match, reading [0] of the empty array throws, and the
 					// catch turns that into a null result.
-					foundRow = (DataRow)eqnRows.GetValue(0);
+					foundRow = eqnRows[0];
 				}
 				catch (System.Exception)
 				{
@@ -1706,7 +1706,7 @@ namespace BelneLia.ATUDFEEquationEditor
 					DataRow[] demandCalcRows = atudmDataManager.Demand_Data.DemandCalcsEquations.Select("DemandVarEquationID = '" + currentRow["eqnID"].ToString().Replace("'", "''") + "'");
 					if (demandCalcRows.Length != 0)
 					{
-						DataRow demandCalcRow = (DataRow)demandCalcRows.GetValue(0);
+						DataRow demandCalcRow = demandCalcRows[0];
 						demandCalcRow.Delete();
 					}
 
@@ -1714,7 +1714,7 @@ namespace BelneLia.ATUDFEEquationEditor
 					DataRow[] eqnRows = atudmDataManager.Demand_Data.tblEquationDefinition.Select("EqnID = '" + currentRow["eqnID"].ToString().Replace("'", "''") + "'");
 					if (eqnRows.Length != 0)
 					{
-						DataRow eqnRow = (DataRow)eqnRows.GetValue(0);
+						DataRow eqnRow = eqnRows[0];
 						if (comboBoxDemVars.Visible)
 						{
 							int itemIndex = comboBoxDemVars.Items.IndexOf(eqnRow["EqnID"].ToString());
@@ -2183,7 +2183,7 @@ namespace BelneLia.ATUDFEEquationEditor
 				BelneLia.ATUDataManager.ProfileData.tblEquipmentPropertiesRow[] varRowCollection = (BelneLia.ATUDataManager.ProfileData.tblEquipmentPropertiesRow[])BelneLia.ATUDataManager.DataManager.GetDataManager().Profile_Data.tblEquipmentProperties.Select("ID='" + m_DemandCalcEquationID.Replace("'", "''") + "'");
 				if (varRowCollection.Length == 1)
 				{
-					BelneLia.ATUDataManager.ProfileData.tblEquipmentPropertiesRow varRow = (BelneLia.ATUDataManager.ProfileData.tblEquipmentPropertiesRow)varRowCollection.GetValue(0);
+					BelneLia.ATUDataManager.ProfileData.tblEquipmentPropertiesRow varRow = varRowCollection[0];
 					m_sUnit = BelneLia.ATUDataManager.DataManager.GetDataManager().GetInternalUnit(varRow.UnitsId);
 				}
 			}
@@ -2203,7 +2203,7 @@ namespace BelneLia.ATUDFEEquationEditor
 				// An edit needs exactly one equation row with this ID.
 				throw new System.Exception("No Equation, or multiple equations where found for equation ID - " + currentRow["EqnID"].ToString());
 			}
-			BelneLia.ATUDataManager.DemandData.tblEquationDefinitionRow eqnRow = (BelneLia.ATUDataManager.DemandData.tblEquationDefinitionRow)eqnRows.GetValue(0);
+			BelneLia.ATUDataManager.DemandData.tblEquationDefinitionRow eqnRow = eqnRows[0];
 
 			AddEquationForm editForm = new AddEquationForm();
 			editForm.Editing = true;
@@ -2255,7 +2255,7 @@ namespace BelneLia.ATUDFEEquationEditor
 							{
 								currentRow["EqnID"] = editForm.ID;
 								eqnRow.EqnID = editForm.ID;
-								BelneLia.ATUDataManager.DemandData.DemandCalcsEquationsRow demandCalcRow = (BelneLia.ATUDataManager.DemandData.DemandCalcsEquationsRow)demandCalcRows.GetValue(0);
+								BelneLia.ATUDataManager.DemandData.DemandCalcsEquationsRow demandCalcRow = demandCalcRows[0];
 								demandCalcRow.DemandVarID = editForm.ID;
 								demandCalcRow.DemandVarEquationID = editForm.ID;
 								changed = true;
@@ -2265,7 +2265,7 @@ namespace BelneLia.ATUDFEEquationEditor
 						{
 							currentRow["EqnID"] = editForm.ID;
 							eqnRow.EqnID = editForm.ID;
-							BelneLia.ATUDataManager.DemandData.DemandCalcsEquationsRow demandCalcRow = (BelneLia.ATUDataManager.DemandData.DemandCalcsEquationsRow)demandCalcRows.GetValue(0);
+							BelneLia.ATUDataManager.DemandData.DemandCalcsEquationsRow demandCalcRow = demandCalcRows[0];
 							demandCalcRow.DemandVarID = editForm.ID;
 							demandCalcRow.DemandVarEquationID = editForm.ID;
 							changed = true;
@@ -2321,7 +2321,7 @@ namespace BelneLia.ATUDFEEquationEditor
 					{
 						// An ID change that succeeded has renamed the demand calc row with the equation.
 						BelneLia.ATUDataManager.DemandData.DemandCalcsEquationsRow[] oldDemandCalcRows = (BelneLia.ATUDataManager.DemandData.DemandCalcsEquationsRow[])atudmDataManager.Demand_Data.DemandCalcsEquations.Select("DemandVarID = '" + editForm.ID.Replace("'", "''") + "'");
-						BelneLia.ATUDataManager.DemandData.DemandCalcsEquationsRow oldDemandCalcRow = (BelneLia.ATUDataManager.DemandData.DemandCalcsEquationsRow)oldDemandCalcRows.GetValue(0);
+						BelneLia.ATUDataManager.DemandData.DemandCalcsEquationsRow oldDemandCalcRow = oldDemandCalcRows[0];
 						oldDemandCalcRow.Delete();
 					}
 					changed = true;

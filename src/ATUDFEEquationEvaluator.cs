@@ -874,7 +874,7 @@ namespace BelneLia.ATUDFEEquationEditor
 					}
 					else
 					{
-						DemandData.PeriodModesRow periodRow = (DemandData.PeriodModesRow)periodRows.GetValue(0);
+						DemandData.PeriodModesRow periodRow = periodRows[0];
 						ndr[2] = periodRow.ModeValueID;
 					}
 					
@@ -900,7 +900,7 @@ namespace BelneLia.ATUDFEEquationEditor
 					}
 					else
 					{
-						DemandData.XinValRow xInValRow = (DemandData.XinValRow)xInValRows.GetValue(0);
+						DemandData.XinValRow xInValRow = xInValRows[0];
 						ndr[2] = xInValRow.X;
 					}
 					ndr[3] = VariableType.VAR_PRODUCTIONRATE;

@@ -481,7 +481,7 @@ namespace BelneLia.ATUDFEEquationEditor
 						else
 						{
 							DemandData.PeriodModesRow m = 
-								(DemandData.PeriodModesRow)pMode.GetValue(0);
+								pMode[0];
 							r["varValue"] = m.ModeValueID.Substring(m.ModeValueID.IndexOf(".")+1);
 						}
 						r["varType"] = VariableType.VAR_MODE;
@@ -504,7 +504,7 @@ namespace BelneLia.ATUDFEEquationEditor
 						else
 						{
 							DemandData.XinValRow cxRow = 
-								(DemandData.XinValRow)aCXRow.GetValue(0);
+								aCXRow[0];
 							r["varValue"] = cxRow.X;
 						}
 						r["varType"] = VariableType.VAR_PRODUCTIONRATE;
@@ -693,7 +693,7 @@ namespace BelneLia.ATUDFEEquationEditor
 					else
 					{
 						DemandData.XinValRow rXRow 
-							= (DemandData.XinValRow)rXRows.GetValue(0);
+							= rXRows[0];
 						rXRow.X = System.Convert.ToDouble(e.Cell.Value);
 					}
 				}
