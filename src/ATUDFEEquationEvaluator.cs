@@ -682,7 +682,7 @@ namespace BelneLia.ATUDFEEquationEditor
 		/// </summary>
 		DemandData PopulateDataSet()
 		{
-			DemandData DemandData = new DemandData();
+			DemandData demandData = new DemandData();
 			//Connect
 			if (m_dbCon == null)
                 m_dbCon = new SqlConnection(this.ConnectionString(this.DemandDataPath));
@@ -700,15 +700,15 @@ namespace BelneLia.ATUDFEEquationEditor
 
 			try
 			{
-				oDemCalcsEqnAdpt.Fill(DemandData,"DemandCalcsEquations");
-				otblEqnDefAdpt.Fill(DemandData,"tblEquationDefinition");
-				otblUserVarAdpt.Fill(DemandData,"tblUserVariables");
-				otblModesAdpt.Fill(DemandData,"tblModes");
-				otblModeValsAdpt.Fill(DemandData,"tblModeValues");
-				oPeriodModesAdpt.Fill(DemandData,"PeriodModes");
-				oDemForeInputAdpt.Fill(DemandData,"DemandForecastingInput");
-				oXInValAdpt.Fill(DemandData,"XInVal");
-                oPeriodAdpt.Fill(DemandData, "Period");
+				oDemCalcsEqnAdpt.Fill(demandData,"DemandCalcsEquations");
+				otblEqnDefAdpt.Fill(demandData,"tblEquationDefinition");
+				otblUserVarAdpt.Fill(demandData,"tblUserVariables");
+				otblModesAdpt.Fill(demandData,"tblModes");
+				otblModeValsAdpt.Fill(demandData,"tblModeValues");
+				oPeriodModesAdpt.Fill(demandData,"PeriodModes");
+				oDemForeInputAdpt.Fill(demandData,"DemandForecastingInput");
+				oXInValAdpt.Fill(demandData,"XInVal");
+                oPeriodAdpt.Fill(demandData, "Period");
 
 			}
 			catch (Exception oEx)
@@ -718,7 +718,7 @@ namespace BelneLia.ATUDFEEquationEditor
                 throw oEx;
 			}
 
-			return DemandData;
+			return demandData;
 		}
 
         /// <summary>
@@ -730,8 +730,6 @@ namespace BelneLia.ATUDFEEquationEditor
         private string ConnectionString(string path)
         {
             Version v = System.Reflection.Assembly.GetExecutingAssembly().GetName().Version;
-            // localDB_version is computed here but not used in the connection string.
-            var localDB_version = string.Join(".", new string[] { v.Major.ToString(), v.Minor.ToString() });
             var dataSource = @"(localdb)\AUPInstance" + v.Major.ToString();
 
             var sb = new SqlConnectionStringBuilder()
@@ -758,7 +756,7 @@ namespace BelneLia.ATUDFEEquationEditor
             // Fill string from registry
             string sConnection_string_DataValue = "";
             string sConnection_string_ProviderValue = "";
-            string regKey = "Software\\Belnelia\\Aspen Utilities\\38.0\\Databases";
+            string regKey = ATUTILTYKEY + "38.0" + ATDBKEY;
             {
                 using (Microsoft.Win32.RegistryKey key = Microsoft.Win32.Registry.CurrentUser.OpenSubKey(regKey))
                 {
