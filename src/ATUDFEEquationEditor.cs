@@ -653,7 +653,7 @@ namespace BelneLia.ATUDFEEquationEditor
 					BelneLia.ATUDataManager.DemandData.DemandForecastingInputRow newRow = (BelneLia.ATUDataManager.DemandData.DemandForecastingInputRow)atudmDataManager.Demand_Data.DemandForecastingInput.NewRow();
 					newRow.ID = strVal;
 					newRow.TagID = strVal;
-					newRow.DefaultXVal = (double)0.0;
+					newRow.DefaultXVal = 0.0;
 					newRow.Legend = "New input - " + strVal;
 					atudmDataManager.Demand_Data.DemandForecastingInput.Rows.Add(newRow);
 					
@@ -665,7 +665,7 @@ namespace BelneLia.ATUDFEEquationEditor
 						xinValRow.ID = strVal + "." + periodRow.PeriodNo;
 						xinValRow.DemandProfileID = "D1";
 						xinValRow.PeriodID = periodRow.PeriodID;
-						xinValRow.X = (double)0.0;
+						xinValRow.X = 0.0;
 						atudmDataManager.Demand_Data.XinVal.Rows.Add(xinValRow);
 					}
 				}
@@ -2208,7 +2208,6 @@ namespace BelneLia.ATUDFEEquationEditor
 			AddEquationForm editForm = new AddEquationForm();
 			editForm.Editing = true;
 			editForm.ID = currentRow["EqnID"].ToString();
-			// The grid table has no EqnDescription column, so this indexer lookup throws.
 			editForm.Description = currentRow["EqnDescription"].ToString();
 
 			BelneLia.ATUDataManager.DemandData.DemandCalcsEquationsRow[] demandCalcRows = (BelneLia.ATUDataManager.DemandData.DemandCalcsEquationsRow[])atudmDataManager.Demand_Data.DemandCalcsEquations.Select("DemandVarID = '" + editForm.ID.Replace("'", "''") + "'");

@@ -197,7 +197,7 @@ namespace BelneLia.ATUDFEEquationEditor
                 string[] ret = new string[listBoxModes.Items.Count];
                 for (int i = 0; i < listBoxModes.Items.Count; ++i)
                 {
-                    ret.SetValue(listBoxModes.Items[i].ToString(), i);
+                    ret[i] = listBoxModes.Items[i].ToString();
                 }
                 return ret;
             }
@@ -205,8 +205,7 @@ namespace BelneLia.ATUDFEEquationEditor
             {
                 // Appends to whatever the list already holds and does not clear it first. A null
                 // array throws.
-                string[] modes = value;
-                foreach (string mode in modes)
+                foreach (string mode in value)
                 {
                     listBoxModes.Items.Add(mode);
                 }
@@ -760,7 +759,7 @@ namespace BelneLia.ATUDFEEquationEditor
 
         private bool NumbersOnly(char c, TextBox t)
         {
-            int i = (int)c;
+            int i = c;
             // Accepts only '0'–'9' (48–57), backspace (8) and the culture decimal separator. Any
             // other key press is marked handled, so it never reaches the text box.
             if ((i < 48 || i > 57) && i != 8 && i != this.decimalSeperator)

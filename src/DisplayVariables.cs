@@ -561,13 +561,13 @@ namespace BelneLia.ATUDFEEquationEditor
 		/// <returns></returns>
 		private bool NumbersOnly(char c, TextBox t)
 		{
-			int val = (int)c;
+			int val = c;
 			if ((val < 48 || val > 57) && (val != 8) &&
-				val != (int)decimalSeperator)
+				val != decimalSeperator)
 			{
 				return false;
 			}
-			else if (val == (int)decimalSeperator &&
+			else if (val == decimalSeperator &&
 				t.Text.IndexOf(decimalSeperator.ToString()) != -1)
 			{
 				return false;
