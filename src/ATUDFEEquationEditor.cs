@@ -1955,14 +1955,14 @@ namespace BelneLia.ATUDFEEquationEditor
 			VariableFilter filterDialog = new VariableFilter();
 			filterDialog.ShowEquationVariables = m_showEqnIDVars;
 			filterDialog.ShowModeVariables = m_showModeVars;
-			filterDialog.ShowProdRaterVariables = m_showProdRateVars;
+			filterDialog.ShowProdRateVariables = m_showProdRateVars;
 			filterDialog.ShowUserVariables = m_showUserVars;
 			filterDialog.ShowDialog();
 			if (filterDialog.DialogResult == DialogResult.OK)
 			{
 				m_showEqnIDVars = filterDialog.ShowEquationVariables;
 				m_showModeVars = filterDialog.ShowModeVariables;
-				m_showProdRateVars = filterDialog.ShowProdRaterVariables;
+				m_showProdRateVars = filterDialog.ShowProdRateVariables;
 				m_showUserVars = filterDialog.ShowUserVariables;
 				SetVariableVisibility();
 

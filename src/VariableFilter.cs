@@ -47,7 +47,7 @@ namespace BelneLia.ATUDFEEquationEditor
             }
         }
 
-        public bool ShowProdRaterVariables
+        public bool ShowProdRateVariables
         {
             get
             {
